@@ -6,7 +6,7 @@ using Microsoft.Win32;
 using Xunit;
 
 namespace TalteVik.Client {
-    // I18n 是静态类、注册表是当前用户的：全部测试放在一个类里，前后都清掉自己写的键和文件。
+    // I18n 是静态类、注册表是当前用户的：全部测试放在一个类里，前后都清掉自己写的键和文件，用户原有的 LocaleName 测完还原。
     public class I18nTests : IDisposable {
         private const string RegPath = @"Software\TalteVik";
         private const string Intl = @"Control Panel\International";
@@ -20,9 +20,6 @@ namespace TalteVik.Client {
 
         public void Dispose() {
             Registry.CurrentUser.DeleteSubKeyTree(RegPath, false);
-            using (RegistryKey k = Registry.CurrentUser.OpenSubKey(Intl, true)) {
-                if (k != null) k.DeleteValue("LocaleName", false);
-            }
             if (Directory.Exists(Locales)) Directory.Delete(Locales, true);
         }
 
@@ -68,9 +65,16 @@ namespace TalteVik.Client {
 
         [Fact]
         public void AutoFallsBackToLocaleName() {
-            Registry.SetValue(@"HKEY_CURRENT_USER\" + Intl, "LocaleName", "zh-TW");
-            I18n.Init();
-            Assert.Equal("zh", I18n.Current);
+            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Intl)) {
+                object saved = k.GetValue("LocaleName");
+                k.SetValue("LocaleName", "zh-TW");
+                try {
+                    I18n.Init();
+                    Assert.Equal("zh", I18n.Current);
+                } finally {
+                    if (saved != null) k.SetValue("LocaleName", saved); else k.DeleteValue("LocaleName", false);
+                }
+            }
         }
 
         [Fact]
